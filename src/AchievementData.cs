@@ -1,0 +1,4 @@
+public class AchievementData {
+	public string	id;
+	public bool	completed;
+}

@@ -1,0 +1,4 @@
+[System.Serializable]
+public class UserData {
+	public int	star_point;
+}

@@ -1,0 +1,5 @@
+public enum eGAME_TYPE : int
+{
+	kGAME_TYPE_CLASSIC,
+	kGAME_TYPE_STONE_TILE,
+}

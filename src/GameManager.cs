@@ -466,6 +466,7 @@ public class GameManager : MonoBehaviour {
 		iScore = 0;
 		iCombo = 0;
 		maxCombo = 0;
+		maxNumber = 0;
 		
 		moveCount = 0;
 		switch(eCurGameType)
@@ -584,7 +585,7 @@ public class GameManager : MonoBehaviour {
 								getAngle = getAngle + 360;
 							}
 		
-							if (getAngle > 0f && getAngle <= 45f || getAngle > 315f) {
+							if (getAngle >= 0f && getAngle <= 45f || getAngle > 315f) {
 								eDirection = eDIRECTION_TYPE.kDIRECTION_RIGHT;
 							}
 							else if (getAngle > 45f && getAngle <= 135f) {

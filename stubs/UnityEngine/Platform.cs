@@ -46,7 +46,6 @@ namespace UnityEngine
 			var lines = new List<string>();
 			foreach (var pair in Values)
 				lines.Add(pair.Key + "=" + pair.Value);
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllLines(FilePath, lines);
 		}
 	}

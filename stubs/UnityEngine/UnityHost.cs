@@ -2,6 +2,7 @@
 // that the example and the tests use to start a scene, run frames with a fixed simulated time step,
 // deliver touches and keys, and send OnApplicationPause.
 using System.Collections;
+using System.IO;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,7 +25,7 @@ namespace UnityEngine
 		static int frameCount;
 
 		// Ends the running scene, as a new start of the program would: every object is destroyed,
-		// and PlayerPrefs are read again from the data folder.
+		// and PlayerPrefs are read again from the data folder, which Unity always makes.
 		public static void Reset(string dataPath)
 		{
 			foreach (GameObject go in objects)
@@ -40,6 +41,7 @@ namespace UnityEngine
 			Time.time = 0f;
 			frameCount = 0;
 			Application.persistentDataPath = dataPath;
+			Directory.CreateDirectory(dataPath);
 			Application.quitRequested = false;
 			PlayerPrefs.Reload();
 		}

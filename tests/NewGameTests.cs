@@ -1,6 +1,3 @@
-using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
-using UnityEngine;
 using Xunit;
 
 public class NewGameTests : GameTest
@@ -8,10 +5,8 @@ public class NewGameTests : GameTest
 	[Fact]
 	public void NewGameShowsTwoTilesOfTheSavedSizeAndTheSavedStarPoints()
 	{
-		Directory.CreateDirectory(dataDir);
-		File.WriteAllLines(Path.Combine(dataDir, "PlayerPrefs.txt"), new[] { "GridType=5", "0_5_0_BestScoreRecord=120" });
-		using (FileStream file = File.Create(Path.Combine(dataDir, "userdata.dat")))
-			new BinaryFormatter().Serialize(file, new UserData { star_point = 7 });
+		SetPrefs("GridType=5", "0_5_0_BestScoreRecord=120");
+		SaveStars(7);
 
 		Start();
 

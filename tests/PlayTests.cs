@@ -53,6 +53,21 @@ public class PlayTests : GameTest
 		Assert.Equal(2, TileCount());
 		Assert.Equal("0", Game.Label("Score"));
 		Assert.Equal("40", Game.Label("Best"));
+		// The new game's highest number starts again: two moves from two tiles reach 8 at most.
+		// (The first swipe after a game over is lost: the game-over swipe's end left it pending.)
+		Do("down", "down", "up", "pause");
+		Assert.InRange(Read<System.Collections.Generic.List<HistoryData>>("history.dat")[^1].number, 0, 8);
+	}
+
+	[Fact]
+	public void AStraightRightSwipeMovesTheTilesRight()
+	{
+		Save(Board(0, 0, "2 . 4", "4 8 16", "8 16 4"));
+		Start();
+
+		Do("right");
+
+		AssertBoard("? 2 4", "4 8 16", "8 16 4");
 	}
 
 	[Fact]

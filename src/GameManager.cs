@@ -1281,6 +1281,7 @@ public class GameManager : MonoBehaviour {
 			
 			moveCount = _hd.step;
 			maxNumber = _hd.number;
+			historyIndex = _hd.index;
 		}
 	}
 

@@ -9,24 +9,26 @@ public class ItemTests : GameTest
 		Save(Board(4, 1, "4 . .", ". . .", ". 2 ."), Board(8, 2, "8 . .", ". . 2", ". . ."), Board(12, 0, "8 2 .", ". . .", ". . 4"));
 		SaveStars(10);
 		Start();
+		// A move after the start numbers its history on from the saved moves.
+		Do("down");
 
 		Do("click GameManager.OnItem");
 		Assert.Equal("ItemChoicePanel HistoryChoicePanel", Open());
-		Assert.Equal(new[] { "8 . .", ". . 2", ". . ." }, Rows(game.historyBoard));
+		Assert.Equal(new[] { "8 2 .", ". . .", ". . 4" }, Rows(game.historyBoard));
 		Assert.Equal("Undo -1", Game.Label("UndoTitle"));
 		Assert.Equal("[ff0000]2", Game.Label("StarPointCostValue"));
 		Do("click HistoryChoicePanel.OnRightArrow");
-		Assert.Equal(new[] { "4 . .", ". . .", ". 2 ." }, Rows(game.historyBoard));
+		Assert.Equal(new[] { "8 . .", ". . 2", ". . ." }, Rows(game.historyBoard));
 		Assert.Equal("[ff0000]3", Game.Label("StarPointCostValue"));
 
 		Do("click HistoryChoicePanel.OnApplyHistoryBack", "pause");
 
 		Assert.Equal("", Open());
-		AssertBoard("4 . .", ". . .", ". 2 .");
-		Assert.Equal("4", Game.Label("Score"));
+		AssertBoard("8 . .", ". . 2", ". . .");
+		Assert.Equal("8", Game.Label("Score"));
 		Assert.Equal("7", Game.Label("StarPoints"));
 		Assert.Equal(7, SavedStars());
-		Assert.Equal(1, Read<List<HistoryData>>("history.dat")[0].combo);
+		Assert.Equal(2, Read<List<HistoryData>>("history.dat")[^1].combo);
 	}
 
 	[Fact]

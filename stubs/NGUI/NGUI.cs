@@ -99,7 +99,7 @@ public class EventDelegate
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
+	public enum Method { Linear, EaseOut }
 
 	public Method method = Method.Linear;
 	public float delay;
@@ -141,8 +141,7 @@ public abstract class UITweener : MonoBehaviour
 		if (elapsed < delay)
 			return;
 		float f = Mathf.Clamp01((elapsed - delay) / duration);
-		if (method == Method.EaseIn) f = f * f;
-		else if (method == Method.EaseOut) f = 1f - (1f - f) * (1f - f);
+		if (method == Method.EaseOut) f = 1f - (1f - f) * (1f - f);
 		OnUpdate(f);
 		if (elapsed - delay >= duration)
 		{

@@ -270,15 +270,11 @@ namespace UnityEngine
 		// with the argument when the method takes one.
 		internal bool Call(string method, object arg = null)
 		{
-			MethodInfo m;
-			lock (methods)
+			if (!methods.TryGetValue((GetType(), method), out MethodInfo m))
 			{
-				if (!methods.TryGetValue((GetType(), method), out m))
-				{
-					for (Type t = GetType(); m == null && t != null; t = t.BaseType)
-						m = t.GetMethod(method, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-					methods[(GetType(), method)] = m;
-				}
+				for (Type t = GetType(); m == null && t != null; t = t.BaseType)
+					m = t.GetMethod(method, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				methods[(GetType(), method)] = m;
 			}
 			if (m == null)
 				return false;

@@ -399,9 +399,9 @@ public class GameManager : MonoBehaviour {
 		sBestScoreKey = string.Format("{0}_{1}_{2}_BestMoveCountRecord", (int)eCurGameType, (int)eCurGridType, (int)eCurFunnyType);
 		PlayerPrefs.SetInt(sBestScoreKey, bestMoveCountRecord);
 		
-		if(bestComboRecord < iCombo)
+		if(bestComboRecord < maxCombo)
 		{
-			bestComboRecord = iCombo;
+			bestComboRecord = maxCombo;
 			sBestScoreKey = string.Format("{0}_{1}_{2}_BestComboRecord", (int)eCurGameType, (int)eCurGridType, (int)eCurFunnyType);
 			PlayerPrefs.SetInt(sBestScoreKey, bestComboRecord);
 		}
@@ -467,6 +467,7 @@ public class GameManager : MonoBehaviour {
 		iCombo = 0;
 		maxCombo = 0;
 		maxNumber = 0;
+		eDirection = eDIRECTION_TYPE.kDIRECTION_NONE;
 		
 		moveCount = 0;
 		switch(eCurGameType)
@@ -728,7 +729,7 @@ public class GameManager : MonoBehaviour {
 			SetBestRecordByGameMode();
 			UpdateLayoutInfo();
 			
-			resultPanel.SetResultScore(iScore, maxNumber, iCombo);
+			resultPanel.SetResultScore(iScore, maxNumber, maxCombo);
 			resultPanel.gameObject.SetActive(true);
 		}
 	}

@@ -23,15 +23,16 @@ public class PlayTests : GameTest
 	[Fact]
 	public void GameOverGreysTheTilesAndShowsTheResultWithTheModesBests()
 	{
-		SaveLastRow("4 4 32", 100, 2);
+		// The merge makes the game's highest combo, 3; the last move merges nothing and fills the board.
+		Save(Board(100, 2, "2 4 2", "8 32 16", "8 8 ."));
 		SetPrefs("0_3_0_BestScoreRecord=500", "0_3_0_BestNumberRecord=64", "0_3_0_BestComboRecord=1");
 		Start();
 
-		Do("left", "wait 3");
+		Do("left", "right", "wait 3");
 
 		Assert.All(Object.FindObjectsOfType<Tile>(), tile => Assert.StartsWith("[e9e6e2ff]", tile.tileLabel.text));
 		Assert.Equal("ResultPanel", Open());
-		Assert.Equal("110", Game.Label("scoreValue"));
+		Assert.Equal("118", Game.Label("scoreValue"));
 		Assert.Equal("32", Game.Label("numberValue"));
 		Assert.Equal("3", Game.Label("comboValue"));
 		Assert.Equal("500", Game.Label("bestScoreValue"));
@@ -53,10 +54,12 @@ public class PlayTests : GameTest
 		Assert.Equal(2, TileCount());
 		Assert.Equal("0", Game.Label("Score"));
 		Assert.Equal("40", Game.Label("Best"));
-		// The new game's highest number starts again: two moves from two tiles reach 8 at most.
-		// (The first swipe after a game over is lost: the game-over swipe's end left it pending.)
-		Do("down", "down", "up", "pause");
-		Assert.InRange(Read<System.Collections.Generic.List<HistoryData>>("history.dat")[^1].number, 0, 8);
+		// The first swipe that can move the two tiles moves them: up when the top row is empty, else down.
+		Do(Rows(game.board)[0] == ". . ." ? "up" : "down", "pause");
+		HistoryData last = Read<System.Collections.Generic.List<HistoryData>>("history.dat")[^1];
+		Assert.Equal(1, last.index);
+		// The new game's highest number starts again: one move from two tiles reaches 8 at most.
+		Assert.InRange(last.number, 0, 8);
 	}
 
 	[Fact]

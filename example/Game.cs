@@ -280,6 +280,16 @@ public class Game
 		}
 	}
 
+	// The names of the open panels, in the scene's order.
+	public List<string> OpenPanels()
+	{
+		var open = new List<string>();
+		foreach (GameObject panel in panels)
+			if (panel.activeInHierarchy)
+				open.Add(panel.name);
+		return open;
+	}
+
 	public string Screen()
 	{
 		var sb = new StringBuilder();
@@ -289,10 +299,7 @@ public class Game
 			sb.AppendLine("undo preview:");
 			PrintGrid(sb, Grid(historyBoard));
 		}
-		var open = new List<string>();
-		foreach (GameObject panel in panels)
-			if (panel.activeInHierarchy)
-				open.Add(panel.name);
+		List<string> open = OpenPanels();
 		sb.AppendLine("open: " + (open.Count == 0 ? "-" : string.Join(", ", open)));
 		foreach (UILabel label in Labels())
 			sb.AppendLine(label.name + ": " + label.text);

@@ -60,11 +60,7 @@ public abstract class GameTest : IDisposable
 	// The names of the open panels, in the scene's order.
 	protected string Open()
 	{
-		var open = new List<string>();
-		foreach (GameObject panel in game.panels)
-			if (panel.activeInHierarchy)
-				open.Add(panel.name);
-		return string.Join(" ", open);
+		return string.Join(" ", game.OpenPanels());
 	}
 
 	// A board's rows, top first, as Board takes them: "2 . 4", "#" for the stone.

@@ -392,12 +392,18 @@ public class GameManager : MonoBehaviour {
 
 	private void SetBestRecordByGameMode()
 	{
-		bestMoveCountRecord = moveCount;
+		if(bestMoveCountRecord < moveCount)
+		{
+			bestMoveCountRecord = moveCount;
+		}
 		string sBestScoreKey = string.Format("{0}_{1}_{2}_BestScoreRecord", (int)eCurGameType, (int)eCurGridType, (int)eCurFunnyType);
 		PlayerPrefs.SetInt(sBestScoreKey, bestScoreRecord);
 		
 		sBestScoreKey = string.Format("{0}_{1}_{2}_BestMoveCountRecord", (int)eCurGameType, (int)eCurGridType, (int)eCurFunnyType);
 		PlayerPrefs.SetInt(sBestScoreKey, bestMoveCountRecord);
+		
+		sBestScoreKey = string.Format("{0}_{1}_{2}_BestRemainScoreRecord", (int)eCurGameType, (int)eCurGridType, (int)eCurFunnyType);
+		PlayerPrefs.SetInt(sBestScoreKey, bestRemainScoreRecord);
 		
 		if(bestComboRecord < maxCombo)
 		{

@@ -175,8 +175,7 @@ public class GameManager : MonoBehaviour {
 
 		historyIndex = 0;
 		
-		int _soundEffect = PlayerPrefs.GetInt("SoundEffect", (int)1);
-		bSoundEffectOn = _soundEffect == 0 ? false : true;
+		bSoundEffectOn = PlayerPrefs.GetInt("SoundEffect", 1) != 0;
 		
 		eCurGameType = (eGAME_TYPE)PlayerPrefs.GetInt("GameMode", (int)eGAME_TYPE.kGAME_TYPE_CLASSIC);
 		eCurGridType = (eGRID_TYPE)PlayerPrefs.GetInt("GridType", (int)eGRID_TYPE.GRID_4X4);
@@ -691,8 +690,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(hits [i].collider.gameObject.tag == "Tile")
 			{
-				var obj = hits [i].collider.gameObject.GetComponent<Tile>();
-				return obj;
+				return hits [i].collider.gameObject.GetComponent<Tile>();
 			}
 		}
 
@@ -742,11 +740,9 @@ public class GameManager : MonoBehaviour {
 	
 	private void CalcResultBonus()
 	{
-		List<Tile>.Enumerator iter = useTileList.GetEnumerator();
 		int sumBonus = 0;
-		while(iter.MoveNext())
+		foreach(Tile curTile in useTileList)
 		{
-			Tile curTile = iter.Current;
 			curTile.GameResultTile();
 			
 			if(curTile.IsBonusEnable == false)	continue;
@@ -1332,8 +1328,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	private List<int> BuildTraversals(Vector2 direction, bool isX) {
-		List<int> temp;
-		temp = new List<int>();
+		List<int> temp = new List<int>();
 		
 		for(int i=0;i<TILE_CELL_COUNT;i++) {
 			temp.Add(i);
@@ -1353,8 +1348,7 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	private tDoubleVector FindFarthestPosition(Vector2 cell, Vector2 direction) {
-		tDoubleVector _dv;
-		_dv = new tDoubleVector();
+		tDoubleVector _dv = new tDoubleVector();
 
 		Vector2 previous;
 		// Progress towards the vector direction until an obstacle is found
@@ -1386,8 +1380,7 @@ public class GameManager : MonoBehaviour {
 	
 	private bool IsCellAvaiable(int x, int y)
 	{
-		bool isExistPos = IsExistPosTile(x, y);
-		return !isExistPos;
+		return !IsExistPosTile(x, y);
 	}
 	
 	private bool IsExistPosTile(Vector2 pos)
@@ -1397,9 +1390,7 @@ public class GameManager : MonoBehaviour {
 	
 	private bool IsExistPosTile(int x, int y)
 	{
-		Tile _curTile = FindTileAtCoord(x, y);
-
-		return _curTile != null ? true : false;
+		return FindTileAtCoord(x, y) != null;
 	}
 	
 	private Tile FindTileAtCoord(Vector2 coord)
@@ -1412,10 +1403,8 @@ public class GameManager : MonoBehaviour {
 		if(!IsWithinBounds(x, y)) return null;
 
 		Tile _rtile = null;
-		List<Tile>.Enumerator iter = useTileList.GetEnumerator();
-		while(iter.MoveNext())
+		foreach(Tile t_obj in useTileList)
 		{
-			Tile t_obj = iter.Current;
 			if(t_obj.tileX == x && t_obj.tileY == y)
 			{
 				if(t_obj.IsMerged == false
@@ -1798,14 +1787,14 @@ public class GameManager : MonoBehaviour {
 	public void OnChangeSE()
 	{
 		bSoundEffectOn = UIToggle.current.value;
-		PlayerPrefs.SetInt("SoundEffect", (bSoundEffectOn ? (int)1 : (int)0));
+		PlayerPrefs.SetInt("SoundEffect", (bSoundEffectOn ? 1 : 0));
 		PlayerPrefs.Save();
 	}
 
 	public void ChangeSoundValue(bool onOff)
 	{
 		bSoundEffectOn = onOff;
-		PlayerPrefs.SetInt("SoundEffect", (bSoundEffectOn ? (int)1 : (int)0));
+		PlayerPrefs.SetInt("SoundEffect", (bSoundEffectOn ? 1 : 0));
 		PlayerPrefs.Save();
 	}
 	
@@ -2042,7 +2031,7 @@ public class GameManager : MonoBehaviour {
 			SaveHistory();
 		}
 		
-		if((int)eGameStatus > (int)eGAME_STATUS.kGAME_STATUS_READY && userData != null)
+		if(eGameStatus > eGAME_STATUS.kGAME_STATUS_READY && userData != null)
 			SaveUserData();
 	}
 	

@@ -37,7 +37,7 @@ public class PausePanel : MonoBehaviour {
 		if(PlayerPrefs.HasKey("SoundEffect"))
 		{
 			int val = PlayerPrefs.GetInt("SoundEffect");
-			toggle.value = (val == 0) ? false : true;
+			toggle.value = val != 0;
 			if(val == 1)
 			{
 				sndOnBtn.isEnabled = false;

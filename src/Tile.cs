@@ -238,7 +238,7 @@ public class Tile : MonoBehaviour
 
 	public bool IsEnableExplode()
 	{
-		return !(number == 0);
+		return number != 0;
 	}
 
 	public void Explode(System.Action<Tile> cb)

@@ -32,7 +32,7 @@ public class GPGSMng : Singleton<GPGSMng> {
 	}
 
 	// Unlocks the achievement.
-	public void SetAchivementBoard(string achievement_id, Action<bool> callback)
+	public void SetAchievementBoard(string achievement_id, Action<bool> callback)
 	{
 		PlayGamesPlatform.Instance.ReportProgress(achievement_id, 100.0, callback);
 	}
@@ -48,7 +48,7 @@ public class GPGSMng : Singleton<GPGSMng> {
 		PlayGamesPlatform.Instance.ShowLeaderboardUI(leaderboard_id);
 	}
 
-	public void OpenArchivementBoard()
+	public void OpenAchievementBoard()
 	{
 		PlayGamesPlatform.Instance.ShowAchievementsUI();
 	}

@@ -222,11 +222,11 @@ public class GameManager : MonoBehaviour {
 	#region GPGS Login & Achievements
 	public void GPGSLoginCallback(bool bLogin)
 	{
-		Singleton<GPGSMng>.Instance.LoadAchievements(LoadAchievmentCallback);
+		Singleton<GPGSMng>.Instance.LoadAchievements(LoadAchievementCallback);
 	}
 
-	// Achievment List Load Callback
-	private void LoadAchievmentCallback(IAchievement[] achievements)
+	// Achievement List Load Callback
+	private void LoadAchievementCallback(IAchievement[] achievements)
 	{
 		if(userAchievements == null)
 		{
@@ -660,7 +660,7 @@ public class GameManager : MonoBehaviour {
 
 						_tile.Explode(TileExplodeCallback);
 
-						Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_USE_HAMMER", (bool success) => {
+						Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_USE_HAMMER", (bool success) => {
 							if(success)
 							{
 								
@@ -849,7 +849,7 @@ public class GameManager : MonoBehaviour {
 			
 			AddHistory();
 			
-			CheckArchivementBoard();
+			CheckAchievementBoard();
 		
 			// check game over
 			if(IsMovesAvailable() == true)
@@ -861,7 +861,7 @@ public class GameManager : MonoBehaviour {
 				eGameStatus = eGAME_STATUS.kGAME_STATUS_END;
 				
 				CalcResultBonus();
-				CheckGameOverAchivement();
+				CheckGameOverAchievement();
 				
 				StartCoroutine(AllTileDisabled());
 			}
@@ -880,14 +880,14 @@ public class GameManager : MonoBehaviour {
 		Invoke("ShowGameResult", 0.5f);
 	}
 
-	private void CheckArchivementBoard()
+	private void CheckAchievementBoard()
 	{
 
 		if(maxNumber == 32768)
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_32768_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_32768_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_32768_TILE", (bool success) => {
 					if(success)
 					{
 
@@ -900,7 +900,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_16384_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_16384_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_16384_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -912,7 +912,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_8192_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_8192_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_8192_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -924,7 +924,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_4096_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_4096_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_4096_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -936,7 +936,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_2048_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_2048_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_2048_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -948,7 +948,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_1024_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_1024_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_1024_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -960,7 +960,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_512_TILE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_512_TILE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_512_TILE", (bool success) => {
 					if(success)
 					{
 						
@@ -973,7 +973,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_100") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_100", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_100", (bool success) => {
 					if(success)
 					{
 						
@@ -985,7 +985,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_50") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_50", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_50", (bool success) => {
 					if(success)
 					{
 						
@@ -997,7 +997,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_30") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_30", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_30", (bool success) => {
 					if(success)
 					{
 						
@@ -1009,7 +1009,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_20") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_20", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_20", (bool success) => {
 					if(success)
 					{
 						
@@ -1021,7 +1021,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_10") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_10", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_10", (bool success) => {
 					if(success)
 					{
 						
@@ -1033,7 +1033,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_COMBO_5") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_COMBO_5", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_COMBO_5", (bool success) => {
 					if(success)
 					{
 						
@@ -1056,7 +1056,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_100000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_100000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_100000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1068,7 +1068,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_50000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_50000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_50000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1080,7 +1080,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_30000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_30000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_30000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1092,7 +1092,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_20000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_20000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_20000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1104,7 +1104,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_10000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_10000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_10000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1116,7 +1116,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_5000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_5000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_5000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1128,7 +1128,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_2000_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_2000_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_2000_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1140,7 +1140,7 @@ public class GameManager : MonoBehaviour {
 		{
 			if(IsCompleteAchievement("YOUR_ACHIEVEMENT_ID_500_SCORE") == false)
 			{
-				Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_500_SCORE", (bool success) => {
+				Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_500_SCORE", (bool success) => {
 					if(success)
 					{
 						
@@ -1150,7 +1150,7 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 
-	private void CheckGameOverAchivement()
+	private void CheckGameOverAchievement()
 	{
 		// Update Leader Board
 		// Score
@@ -1204,31 +1204,31 @@ public class GameManager : MonoBehaviour {
 	#region History
 	private void AddHistory()
 	{
-		HistoryData _hDataList = new HistoryData();
+		HistoryData _hData = new HistoryData();
 		foreach(Tile _tile in useTileList)
 		{
 			TileData _tData = new TileData();
 			_tData.x = _tile.tileX;
 			_tData.y = _tile.tileY;
 			_tData.number = _tile.tileNumber;
-			_hDataList.tiles.Add(_tData);
+			_hData.tiles.Add(_tData);
 		}
 
-		_hDataList.index = ++historyIndex;
-		_hDataList.score = iScore;
-		_hDataList.combo = iCombo;
+		_hData.index = ++historyIndex;
+		_hData.score = iScore;
+		_hData.combo = iCombo;
 		
-		_hDataList.game_type = eCurGameType;
-		_hDataList.grid_type = eCurGridType;
+		_hData.game_type = eCurGameType;
+		_hData.grid_type = eCurGridType;
 		
-		_hDataList.step = moveCount;
-		_hDataList.number = maxNumber;
+		_hData.step = moveCount;
+		_hData.number = maxNumber;
 		
 		if(moveHistory.Count > 100)
 		{
 			moveHistory.RemoveAt(0);
 		}
-		moveHistory.Add(_hDataList);
+		moveHistory.Add(_hData);
 	}
 
 	private HistoryData PopHistory()
@@ -1313,7 +1313,7 @@ public class GameManager : MonoBehaviour {
 				int x = UnityEngine.Random.Range(0, TILE_CELL_COUNT);
 				int y = UnityEngine.Random.Range(0, TILE_CELL_COUNT);
 				
-				if (IsCellAvaiable(x, y) == true)
+				if (IsCellAvailable(x, y) == true)
 				{
 					_newTile.setPosition(x, y);
 					break;
@@ -1328,23 +1328,23 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	private List<int> BuildTraversals(Vector2 direction, bool isX) {
-		List<int> temp = new List<int>();
+		List<int> traversal = new List<int>();
 		
 		for(int i=0;i<TILE_CELL_COUNT;i++) {
-			temp.Add(i);
+			traversal.Add(i);
 		}
 		
 		if(isX) {
 			if(direction.x == 1) {
-				temp.Reverse();
+				traversal.Reverse();
 			}
 		} else {
 			if(direction.y == 1) {
-				temp.Reverse();
+				traversal.Reverse();
 			}
 		}
 		
-		return temp;
+		return traversal;
 	}
 	
 	private tDoubleVector FindFarthestPosition(Vector2 cell, Vector2 direction) {
@@ -1356,7 +1356,7 @@ public class GameManager : MonoBehaviour {
 			previous = cell;
 			cell.x = previous.x + direction.x;
 			cell.y = previous.y + direction.y;
-		} while (IsWithinBounds(cell) && IsCellAvaiable(cell));
+		} while (IsWithinBounds(cell) && IsCellAvailable(cell));
 		
 		_dv.first = previous;
 		_dv.second = cell;
@@ -1373,12 +1373,12 @@ public class GameManager : MonoBehaviour {
 		return x >= 0 && x < TILE_CELL_COUNT && y >= 0 && y < TILE_CELL_COUNT;
 	}
 
-	private bool IsCellAvaiable(Vector2 pos)
+	private bool IsCellAvailable(Vector2 pos)
 	{
-		return IsCellAvaiable((int)pos.x, (int)pos.y);
+		return IsCellAvailable((int)pos.x, (int)pos.y);
 	}
 	
-	private bool IsCellAvaiable(int x, int y)
+	private bool IsCellAvailable(int x, int y)
 	{
 		return !IsExistPosTile(x, y);
 	}
@@ -1419,7 +1419,7 @@ public class GameManager : MonoBehaviour {
 		return _rtile;
 	}
 	
-	private bool IsTileMatchAvaiable ()
+	private bool IsTileMatchAvailable ()
 	{
 		for(int x=0;x<TILE_CELL_COUNT;x++)
 		{
@@ -1454,7 +1454,7 @@ public class GameManager : MonoBehaviour {
 	
 	private bool IsMovesAvailable()
 	{
-		return IsCellsAvailable () || IsTileMatchAvaiable();
+		return IsCellsAvailable () || IsTileMatchAvailable();
 	}
 
 	private void RemoveAllTile()
@@ -1542,22 +1542,22 @@ public class GameManager : MonoBehaviour {
 		}
 	}
 	
-	public void RemoveScore(GetScore _scroe)
+	public void RemoveScore(GetScore _score)
 	{
-		if(_scroe == null)
+		if(_score == null)
 		{
 			return;
 		}
 		
-		bool bRemove = useScoreList.Remove(_scroe);
+		bool bRemove = useScoreList.Remove(_score);
 		if(bRemove)
 		{
-			Transform _tr = _scroe.transform;
+			Transform _tr = _score.transform;
 			_tr.parent = tileContainer.transform;
 			_tr.localPosition = Vector3.zero;
-			NGUITools.MarkParentAsChanged(_scroe.gameObject);
+			NGUITools.MarkParentAsChanged(_score.gameObject);
 			
-			recycleScoreList.Add(_scroe);
+			recycleScoreList.Add(_score);
 		}
 	}
 	
@@ -2083,7 +2083,7 @@ public class GameManager : MonoBehaviour {
 
 			UpdateLastHistoryTiles();
 
-			Singleton<GPGSMng>.Instance.SetAchivementBoard("YOUR_ACHIEVEMENT_ID_HISTORY_BACK", (bool success) => {
+			Singleton<GPGSMng>.Instance.SetAchievementBoard("YOUR_ACHIEVEMENT_ID_HISTORY_BACK", (bool success) => {
 				if(success)
 				{
 					
@@ -2179,7 +2179,7 @@ public class GameManager : MonoBehaviour {
 	{
 		if(Singleton<GPGSMng>.Instance.bLogin)
 		{
-			Singleton<GPGSMng>.Instance.OpenArchivementBoard();
+			Singleton<GPGSMng>.Instance.OpenAchievementBoard();
 		}
 		else
 		{

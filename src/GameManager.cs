@@ -144,7 +144,7 @@ public class GameManager : MonoBehaviour {
 
 	private int TILE_MAX_COUNT;
 	private int TILE_WIDTH = 100;
-    private int TILE_CELL_COUNT = 4;
+    private int TILE_CELL_COUNT = (int)eGRID_TYPE.GRID_4X4;
 	private int startTileCount;
 
 	private Vector2 firstPosition;
@@ -343,9 +343,9 @@ public class GameManager : MonoBehaviour {
 		RemoveAllTileCellBG();
 
 		TILE_CELL_COUNT = (int)eCurGridType;
-		if(TILE_CELL_COUNT < 3)
+		if(TILE_CELL_COUNT < (int)eGRID_TYPE.GRID_3X3)
 		{
-			TILE_CELL_COUNT = 3;
+			TILE_CELL_COUNT = (int)eGRID_TYPE.GRID_3X3;
 		}
 		TILE_MAX_COUNT = TILE_CELL_COUNT * TILE_CELL_COUNT;
 
@@ -436,7 +436,7 @@ public class GameManager : MonoBehaviour {
 		RemoveAllBonusScore();
 		
 		int _grid = (int)eCurGridType;
-		if(_grid < 3)
+		if(_grid < (int)eGRID_TYPE.GRID_3X3)
 		{
 			_grid = (int)eGRID_TYPE.GRID_3X3;
 			eCurGridType = eGRID_TYPE.GRID_3X3;
@@ -485,7 +485,7 @@ public class GameManager : MonoBehaviour {
 			break;
 		}
 		int _grid = (int)eCurGridType;
-		if(_grid < 3)
+		if(_grid < (int)eGRID_TYPE.GRID_3X3)
 		{
 			_grid = (int)eGRID_TYPE.GRID_3X3;
 			eCurGridType = eGRID_TYPE.GRID_3X3;
@@ -1429,7 +1429,7 @@ public class GameManager : MonoBehaviour {
 				
 				if(_tile != null)
 				{
-					for(int j = 0; j < 4; j++)
+					for(int j = 0; j < directionMap.Count; j++)
 					{
 						Vector2 _vector = directionMap[j];
 						

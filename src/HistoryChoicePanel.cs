@@ -35,7 +35,7 @@ public class HistoryChoicePanel : MonoBehaviour {
 	void Awake()
 	{
 		TILE_WIDTH = 0;
-		TILE_CELL_COUNT = 4;
+		TILE_CELL_COUNT = (int)eGRID_TYPE.GRID_4X4;
 
 		useTileList = new List<Tile>();
 		recycledTileList = new List<Tile>();
@@ -72,7 +72,7 @@ public class HistoryChoicePanel : MonoBehaviour {
 	{
 		// The saved grid type is used directly as the cell count per side, with a default of 4 (a
 		// 4x4 board).
-		eCurGridType = (eGRID_TYPE)PlayerPrefs.GetInt("GridType", 4);
+		eCurGridType = (eGRID_TYPE)PlayerPrefs.GetInt("GridType", (int)eGRID_TYPE.GRID_4X4);
 		TILE_CELL_COUNT = (int)eCurGridType;
 		history_index = 1;
 	}
@@ -212,8 +212,8 @@ public class HistoryChoicePanel : MonoBehaviour {
 
 		// The cell count is clamped to at least 3, which matches the smallest grid choice.
 		TILE_CELL_COUNT = (int)eCurGridType;
-		if(TILE_CELL_COUNT < 3)
-			TILE_CELL_COUNT = 3;
+		if(TILE_CELL_COUNT < (int)eGRID_TYPE.GRID_3X3)
+			TILE_CELL_COUNT = (int)eGRID_TYPE.GRID_3X3;
 
 		for(int i=0; i<_history.tiles.Count; ++i )
 		{

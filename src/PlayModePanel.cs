@@ -35,7 +35,7 @@ public class PlayModePanel : MonoBehaviour {
 	{
 		// The popups are filled in from saved settings. If a saved value has no matching case, the
 		// popup keeps its current text.
-		eGameMode = (eGAME_TYPE)PlayerPrefs.GetInt("GameMode", 0);
+		eGameMode = (eGAME_TYPE)PlayerPrefs.GetInt("GameMode", (int)eGAME_TYPE.kGAME_TYPE_CLASSIC);
 		switch(eGameMode)
 		{
 		case eGAME_TYPE.kGAME_TYPE_CLASSIC:
@@ -47,7 +47,7 @@ public class PlayModePanel : MonoBehaviour {
 		}
 
 		// The default of 4 matches the 4x4 grid default used in HistoryChoicePanel.
-		eGridType = (eGRID_TYPE)PlayerPrefs.GetInt("GridType", 4);
+		eGridType = (eGRID_TYPE)PlayerPrefs.GetInt("GridType", (int)eGRID_TYPE.GRID_4X4);
 		switch(eGridType)
 		{
 		case eGRID_TYPE.GRID_3X3:
@@ -72,7 +72,7 @@ public class PlayModePanel : MonoBehaviour {
 			break;
 		}
 
-		eFunnyType = (eFUNNY_TYPE)PlayerPrefs.GetInt("FunnyType", 0);
+		eFunnyType = (eFUNNY_TYPE)PlayerPrefs.GetInt("FunnyType", (int)eFUNNY_TYPE.FUNNY_NONE);
 		switch(eFunnyType)
 		{
 		case eFUNNY_TYPE.FUNNY_NONE:

@@ -514,8 +514,7 @@ public class GameManager : MonoBehaviour {
 
 		if(eCurGameType == eGAME_TYPE.kGAME_TYPE_STONE_TILE)
 		{
-			Tile _firstTile = useTileList[0];
-			_firstTile.SetZeroNumber();
+			useTileList[0].SetZeroNumber();
 		}
 
 		eGameStatus = eGAME_STATUS.kGAME_STATUS_PLAYING;

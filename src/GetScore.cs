@@ -20,8 +20,7 @@ public class GetScore : MonoBehaviour {
 
 	public void SetScore(int iScore)
 	{
-		string strScore = string.Format("+{0:N0}", iScore);
-		label.text = strScore;
+		label.text = string.Format("+{0:N0}", iScore);
 	}
 
 	public void ShowScore()

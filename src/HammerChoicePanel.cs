@@ -12,7 +12,6 @@ public class HammerChoicePanel : MonoBehaviour {
 	void OnEnable()
 	{
 		// The cost shown here is 10 points, which matches the amount that OnHammerApply spends.
-		string str = string.Format(Localization.Get("ChoiceHammer"), 10);
-		hammerComment.text = str;
+		hammerComment.text = string.Format(Localization.Get("ChoiceHammer"), 10);
 	}
 }

@@ -192,8 +192,7 @@ public class Tile : MonoBehaviour
 		}
 		else
 		{
-			string _svalue = string.Format("[{0}]{1}", pair.textColor, this.tileNumber);
-			tileLabel.text = _svalue;
+			tileLabel.text = string.Format("[{0}]{1}", pair.textColor, this.tileNumber);
 		}
 		
 	}
@@ -272,8 +271,7 @@ public class Tile : MonoBehaviour
 		{
 			TweenColor tc = TweenColor.Begin(gameObject, 0.2f, resultTileColor);
 			tc.PlayForward();
-			string _svalue = string.Format("[{0}]{1}", resultNumberColor, this.tileNumber);
-			tileLabel.text = _svalue;
+			tileLabel.text = string.Format("[{0}]{1}", resultNumberColor, this.tileNumber);
 		}
 	}
 
